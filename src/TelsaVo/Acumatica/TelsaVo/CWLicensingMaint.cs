@@ -4,8 +4,6 @@ using static TelsaVo.CWWSClientLicense;
 using System.Net.Http;
 using Newtonsoft.Json;
 using PX.Data.BQL;
-using static PX.Data.PXAccess;
-using PX.Data.Wiki.Parser;
 
 namespace TelsaVo
 {
