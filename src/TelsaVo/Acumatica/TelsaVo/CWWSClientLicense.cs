@@ -21,7 +21,7 @@ namespace TelsaVo
         /// <summary>
         /// Licensing webservice URL.
         /// </summary>
-        private const string _URL = "https://activation.vendor.example";      
+        private static string _URL => Environment.GetEnvironmentVariable("CW_LICENSING_URL") ?? "https://activation.vendor.example";
         /// <summary>
         /// Username for login in licensing webservice
         /// </summary>
