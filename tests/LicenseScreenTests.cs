@@ -1,6 +1,5 @@
 using System;
 using PX.Data;
-using TelsaVo;
 using Xunit;
 
 // The database and the webservice's address are the process's own: the tests run one at a time.

@@ -3,7 +3,6 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using PX.Data;
-using TelsaVo;
 using Xunit;
 
 namespace TelsaVo.Tests

@@ -110,9 +110,8 @@ namespace PX.Data
     /// </summary>
     public class PXUpdate<TSet, TTable, TWhere> where TSet : IBqlSet, new() where TTable : IBqlTable where TWhere : IBqlWhere, new()
     {
-        public static int Update(PXGraph graph, params object[] parameters)
+        public static void Update(PXGraph graph, params object[] parameters)
         {
-            int count = 0;
             foreach (object row in PXDatabase.Rows(typeof(TTable)))
             {
                 Queue<object> values = new Queue<object>(parameters);
@@ -120,9 +119,7 @@ namespace PX.Data
                 new TSet().Apply(updated, values);
                 if (!new TWhere().Verify(row, values)) continue;
                 PXDatabase.Write(typeof(TTable), PXDatabase.KeyOf(row), updated);
-                count++;
             }
-            return count;
         }
     }
 
